@@ -1,0 +1,64 @@
+using System;
+using System.Windows.Forms;
+using JalvoFen.ixrabex.ztb.utils;
+using JalvoFen.ixrabex.ztb.window;
+using System.Diagnostics;
+using System.Security.Principal;
+
+namespace JalvoFen
+{
+    /// <summary>
+    /// Entry point: a non-admin launch relaunches itself elevated and exits, and only the elevated
+    /// instance initializes and shows the main window.
+    /// </summary>
+    static class Program
+    {
+        /// <summary>
+        /// 应用程序的主入口点。
+        /// </summary>
+        [STAThread]
+        static void Main(string[] args)
+        {
+            if(args != null && args.Length>0)
+            {
+                String param = String.Join(",", args);
+                SysUtils.OpenDirectFilePath = param;
+            }
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            WindowsIdentity wi = WindowsIdentity.GetCurrent();
+            Application.EnableVisualStyles();
+
+            WindowsPrincipal wp = new WindowsPrincipal(wi);
+
+            if (!wp.IsInRole(WindowsBuiltInRole.Administrator))
+            {
+                ProcessStartInfo p = new ProcessStartInfo();
+                p.FileName = Application.ExecutablePath;
+                // Arguments are rejoined with spaces, so a path containing spaces reaches the
+                // elevated instance split into several arguments, and the comma join above then
+                // changes it.
+                p.Arguments= String.Join(" ", args);
+                p.Verb = "runas";
+
+                Process.Start(p);
+                Application.Exit();
+            }
+            else
+            {
+                SysUtils.initApplication();
+                bool update = ToolsUtils.checkVersion();
+                // When checkVersion reports an update, startup stops here and no window opens.
+                if (update)
+                {
+                    return;
+                }
+
+                // Version 8 is passed to setIE as "ie8".
+                int i = 8;  //目前唯一正常版本
+                ToolsUtils.setIE("ie" + i);
+                Application.Run(new MainWindow());
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalvoFen.ixrabex.ztb.utils
+{
+    class XmlUtils
+    {
+       
+    }
+}
