@@ -35,10 +35,9 @@ namespace JalvoFen
             {
                 ProcessStartInfo p = new ProcessStartInfo();
                 p.FileName = Application.ExecutablePath;
-                // Arguments are rejoined with spaces, so a path containing spaces reaches the
-                // elevated instance split into several arguments, and the comma join above then
-                // changes it.
-                p.Arguments= String.Join(" ", args);
+                // Each argument is quoted, so a path containing spaces reaches the elevated
+                // instance whole.
+                p.Arguments= String.Join(" ", Array.ConvertAll(args, ToolsUtils.quoteArgument));
                 p.Verb = "runas";
 
                 Process.Start(p);

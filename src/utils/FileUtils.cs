@@ -316,13 +316,14 @@ namespace JalvoFen.ixrabex.ztb.utils
                 string[] exts = ToolsUtils.split(SysUtils.Extension, ";");
                 foreach (string e in exts)
                 {
-                    if (ToolsUtils.isNotBlank(e.Replace("*", "")))
+                    string ext = e.Replace("*", "");
+                    if (ToolsUtils.isNotBlank(ext))
                     {
                         string exePath = Application.ExecutablePath;
-                        bool exists = checkRelation(e);
+                        bool exists = checkRelation(ext);
                         if (!exists)
                         {
-                            doRelationApp(exePath, e);
+                            doRelationApp(exePath, ext);
                         }
                     }
                 }

@@ -520,6 +520,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             RetMsgBean ret = RetMsgBean.init();
             //0.要保存对数据，检查机器信息是否已经变更，如果已经变更，更新机器信息
             updateMachine();
+            FileUtils.saveEditList();
             //1.直接压缩/打包
             String tempPath =  Path.Combine(SysUtils.TempFullPath, @"tbwj_temp\");
             String tbwjPath = Path.Combine(SysUtils.TempFullPath, "tbwj_temp.zip");

@@ -494,7 +494,7 @@ namespace JalvoFen.ixrabex.ztb.utils
 
             return flag;
         }
-        private static string quoteArgument(string arg)
+        public static string quoteArgument(string arg)
         {
             StringBuilder sb = new StringBuilder("\"");
             int backslashes = 0;
