@@ -28,3 +28,8 @@ function buttons(list) {
         call(list[i][0], args);
     };
 }
+// Hands a js* reply back to the window that opened this page (the dialog then closes).
+function finish(reply) {
+    var r = parse(reply);
+    window.external.jsCallFinish(r.stat, r.errcode || "", r.msg || "", r.data == null ? "" : String(r.data));
+}

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using JalvoFen.ixrabex.ztb.utils;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -8,21 +9,77 @@ namespace JalvoFen.Tests
     public class BidFileTests
     {
         [Fact]
-        public void OpenEditPageNumbersSaveAndReopen()
+        public void PageNumbersSetAndSavedShowOnReopeningWithOneSaveRecord()
+        {
+            string file = Bid.Make(complete: true);
+            Assert.Equal(1, (int)Ui.Open(file)["stat"]);
+            Assert.Equal("评审内容对应->商务评审,未设置页码", Ui.Run(w => TbwjUtils.verifyTbwj()).Msg);
+            Assert.Equal(1, (int)Ui.Js(w => w.jsTbwjPsnrdy("g1", "[{\"id\":\"c1\",\"pagenumber\":\"7\"}]"))["stat"]);
+            Assert.Equal(1, Ui.Run(w => TbwjUtils.verifyTbwj()).Stat);
+            Assert.Equal(1, (int)Ui.Js(w => w.jsSaveTbwj())["stat"]);
+
+            Assert.Equal(1, (int)Ui.Js(w => w.jsOpenTbwjFast(file))["stat"]);
+            Assert.Contains("<pagenumber>7</pagenumber>", (string)Ui.Js(w => w.jsDataTbwj("data_psgz"))["data"]);
+            JArray saves = JArray.Parse((string)Ui.Js(w => w.jsReadData("\\tbwj_temp\\save_list.json"))["data"]);
+            Assert.Single(saves);
+            Assert.Equal(MachineUtils.getCPUSerialNumber(false), (string)saves[0]["cpuid"]);
+            Assert.Equal("127.0.0.1", (string)saves[0]["networkip"]);
+        }
+
+        [Fact]
+        public void MissingOrBrokenFilesAndBadArgumentsAreRefused()
         {
             string file = Bid.Make();
-            JObject open = JObject.Parse(Ui.Run(w => { Ui.File(file); return w.jsOpenTbwj(); }));
-            Assert.Equal(1, (int)open["stat"]);
-            JObject psnrdy = JObject.Parse(Ui.Run(w => w.jsTbwjPsnrdy("g1", "[{\"id\":\"c1\",\"pagenumber\":\"7\"}]")));
-            System.Console.WriteLine(psnrdy);
-            JObject save = JObject.Parse(Ui.Run(w => w.jsSaveTbwj()));
-            System.Console.WriteLine(save);
-            JObject reopen = JObject.Parse(Ui.Run(w => w.jsOpenTbwjFast(file)));
-            System.Console.WriteLine(reopen);
-            string psgz = (string)JObject.Parse(Ui.Run(w => w.jsDataTbwj("data_psgz")))["data"];
-            System.Console.WriteLine(psgz);
-            System.Console.WriteLine(Ui.Run(w => w.jsDataTbwj("data_info")));
-            System.Console.WriteLine(Ui.Run(w => w.jsReadData("\\tbwj_temp\\save_list.json")));
+            Ui.Js(w => w.jsOpenTbwjFast(file));
+            File.Delete(file);
+            Assert.Equal("10000", (string)Ui.Js(w => w.jsOpenTbwjFast(file))["errcode"]);
+            Assert.DoesNotContain(FileUtils.recentlyFiles(), f => f.Path == file);
+            string broken = Bid.Write(Bid.Dir("broken"), "broken.tbwj", "not a zip");
+            Assert.Equal("10001", (string)Ui.Js(w => w.jsOpenTbwjFast(broken))["errcode"]);
+            Assert.Equal("参数错误", (string)Ui.Js(w => w.jsDataTbwj("data_other"))["msg"]);
+            Assert.Equal("参数错误", (string)Ui.Js(w => w.jsReadData(" "))["msg"]);
+        }
+
+        [Fact]
+        public void RecentFilesRunOldestFirstWithoutRepeats()
+        {
+            string a = Bid.Make(name: "a"), b = Bid.Make(name: "b");
+            foreach (string file in new[] { a, b, a })
+            {
+                Ui.Js(w => w.jsOpenTbwjFast(file));
+            }
+            string[] paths = FileUtils.recentlyFiles().Select(f => f.Path).ToArray();
+            Assert.Equal(new[] { b, a }, paths.Skip(paths.Length - 2));
+            Assert.Single(paths, a);
+        }
+
+        [Fact]
+        public void ArchivesHoldAFoldersContentsOrTheFolderItselfAndExtractionOverwrites()
+        {
+            string dir = Bid.Dir("rar"), src = Path.Combine(dir, "src");
+            Bid.Write(src, "sub/a.txt", "A");
+            RarUtils.CompressRar(src + "\\", Path.Combine(dir, "contents.zip"));
+            RarUtils.CompressRar(src, Path.Combine(dir, "folder.zip"));
+            Bid.Write(dir, "out/sub/a.txt", "old");
+            RarUtils.UnCompressRar(Path.Combine(dir, "out"), Path.Combine(dir, "contents.zip"));
+            Assert.Equal("A", File.ReadAllText(Path.Combine(dir, "out/sub/a.txt")));
+            RarUtils.UnCompressRar(Path.Combine(dir, "new"), Path.Combine(dir, "folder.zip"));
+            Assert.Equal("A", File.ReadAllText(Path.Combine(dir, "new/src/sub/a.txt")));
+        }
+
+        [Fact]
+        public void ClosingTheBidOrTheWindowRemovesTheTempFolders()
+        {
+            Ui.Js(w => w.jsOpenTbwjFast(Bid.Make()));
+            string first = SysUtils.TempFullPath;
+            Assert.Equal(1, (int)Ui.Js(w => w.jsCloseTbwj())["stat"]);
+            Assert.False(Directory.Exists(first));
+            Assert.Null(SysUtils.TempFullPath);
+
+            Ui.Js(w => w.jsOpenTbwjFast(Bid.Make()));
+            string second = SysUtils.TempFullPath;
+            Ui.Run(w => { Ui.Answer(null, "OK"); w.Close(); return 0; });
+            Assert.False(Directory.Exists(second));
         }
     }
 }
