@@ -30,7 +30,7 @@ namespace Spire.Pdf
         public void LoadFromHTML(string html, bool enableJavaScript, PdfPageSettings setting, PdfHtmlLayoutFormat layoutFormat)
         {
             size = setting.Size;
-            string text = Regex.Replace(html, @"<(script|style)[^>]*>.*?</\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            string text = Regex.Replace(html, @"<(script|style|title)[^>]*>.*?</\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
             text = Regex.Replace(text, @"<(br|/p|/div|/h\d|/li|/tr)[^>]*>", "\n", RegexOptions.IgnoreCase);
             text = WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]*>", ""));
             foreach (string line in text.Split('\n'))

@@ -1,0 +1,78 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using JalvoFen.ixrabex.ztb.utils;
+using JalvoFen.ixrabex.ztb.window;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace JalvoFen.Tests
+{
+    public class EncryptTests
+    {
+        const string Key = "certificate-key-1";
+
+        // Encrypts the open bid through the encryption page into dir\bid + JmExtension.
+        static JObject Encrypt(string dir)
+        {
+            return Ui.Js(w =>
+            {
+                Ui.When<EncryptWindow>(win =>
+                {
+                    Ui.File(Path.Combine(dir, "bid"));
+                    JObject reply = JObject.Parse(win.jsEncryptTbwj(Key));
+                    win.jsCallFinish((int)reply["stat"], (string)reply["errcode"], (string)reply["msg"], (string)reply["data"]);
+                });
+                return w.jsEncryptTbwj();
+            });
+        }
+
+        static JObject Decrypt(string file, string key)
+        {
+            return Ui.Js(w =>
+            {
+                Ui.When<EncryptWindow>(win =>
+                {
+                    Ui.File(file);
+                    JObject reply = JObject.Parse(win.jsDecryptTbwj(key));
+                    win.jsCallFinish((int)reply["stat"], (string)reply["errcode"], (string)reply["msg"], (string)reply["data"]);
+                });
+                return w.jsDecryptTbwj();
+            });
+        }
+
+        [Fact]
+        public void AnEncryptedBidDecryptsWithItsKeyIntoTheViewer()
+        {
+            string dir = Bid.Dir("encrypt");
+            Ui.Js(w => w.jsOpenTbwjFast(Bid.Make(complete: true)));
+            Ui.Js(w => w.jsTbwjPsnrdy("g1", "[{\"id\":\"c1\",\"pagenumber\":\"3\"}]"));
+            Assert.Equal("加密成功", (string)Encrypt(dir)["msg"]);
+            string structXml = File.ReadAllText(TbwjUtils.dataStructPath()), encrypted = Path.Combine(dir, "bid" + SysUtils.JmExtension);
+
+            Assert.Equal("与加密证书不一致", (string)Decrypt(encrypted, "another-key")["msg"]);
+            Assert.Equal(1, (int)Decrypt(encrypted, Key)["stat"]);
+            JObject data = null, export = null;
+            Ui.Run(w =>
+            {
+                TbwjJmViewWindow view = Application.OpenForms.OfType<TbwjJmViewWindow>().Last();
+                data = JObject.Parse(view.jsDataTbwj("data_struct"));
+                Ui.File(Path.Combine(dir, "c2.pdf"));
+                export = JObject.Parse(view.jsExportSingle("c2"));
+                view.Close();
+                return 0;
+            });
+            Assert.Equal(structXml, (string)data["data"]);
+            Assert.Equal(1, (int)export["stat"]);
+            Assert.Equal("%PDF-1.4 技术标", File.ReadAllText(Path.Combine(dir, "c2.pdf")));
+        }
+
+        [Fact]
+        public void AnIncompleteBidIsNotEncrypted()
+        {
+            Ui.Js(w => w.jsOpenTbwjFast(Bid.Make()));
+            Ui.Js(w => w.jsTbwjPsnrdy("g1", "[{\"id\":\"c1\",\"pagenumber\":\"3\"}]"));
+            Assert.Equal("商务标 尚未导入或编辑", (string)Ui.Js(w => w.jsEncryptTbwj())["msg"]);
+        }
+    }
+}
