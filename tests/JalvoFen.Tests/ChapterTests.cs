@@ -113,7 +113,7 @@ namespace JalvoFen.Tests
             Assert.True(File.Exists(Path.Combine(dir, "html", "商务标.html")));
             Assert.Equal(1, (int)Ui.Js(w => { Ui.File(Path.Combine(dir, "zbwj")); return w.jsExportZbwj("zbwj"); })["stat"]);
             Assert.True(File.Exists(Path.Combine(dir, "zbwj", "招标文件.pdf")));
-            Assert.Equal("文件不存在,无法导出", (string)Ui.Js(w => w.jsExportZbwj("psgz"))["msg"]);
+            Assert.Equal("文件不存在,无法导出", (string)Ui.Js(w => w.jsExportZbwj("other"))["msg"]);
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace JalvoFen.Tests
             {
                 try
                 {
-                    Thread.Sleep(1000);
+                    for (int i = 0; i < 100 && !Listening(port); i++) Thread.Sleep(100);
                     WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
                     Environment.CurrentDirectory = SysUtils.appDir;
                     Assert.True(Ui.Run(w => { Ui.Answer(null, "OK"); return ToolsUtils.checkVersion(); }));
@@ -57,6 +57,19 @@ namespace JalvoFen.Tests
                     Environment.CurrentDirectory = cwd;
                     Ui.Run(w => ToolsUtils.checkVersion());
                 }
+            }
+        }
+
+        static bool Listening(int port)
+        {
+            try
+            {
+                new TcpClient("127.0.0.1", port).Close();
+                return true;
+            }
+            catch (SocketException)
+            {
+                return false;
             }
         }
 
