@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -12,32 +13,19 @@ namespace JalvoFen.Tests
     {
         const string Key = "certificate-key-1";
 
-        // Encrypts the open bid through the encryption page into dir\bid + JmExtension.
-        static JObject Encrypt(string dir)
-        {
-            return Ui.Js(w =>
-            {
-                Ui.When<EncryptWindow>(win =>
-                {
-                    Ui.File(Path.Combine(dir, "bid"));
-                    JObject reply = JObject.Parse(win.jsEncryptTbwj(Key));
-                    win.jsCallFinish((int)reply["stat"], (string)reply["errcode"], (string)reply["msg"], (string)reply["data"]);
-                });
-                return w.jsEncryptTbwj();
-            });
-        }
-
-        static JObject Decrypt(string file, string key)
+        // Runs the main window's job; its encryption page answers the file dialog with file, calls
+        // step and hands the reply back, as page_encrypt.html and page_decrypt.html do.
+        static JObject ThroughPage(Func<MainWindow, string> job, string file, Func<EncryptWindow, string> step)
         {
             return Ui.Js(w =>
             {
                 Ui.When<EncryptWindow>(win =>
                 {
                     Ui.File(file);
-                    JObject reply = JObject.Parse(win.jsDecryptTbwj(key));
+                    JObject reply = JObject.Parse(step(win));
                     win.jsCallFinish((int)reply["stat"], (string)reply["errcode"], (string)reply["msg"], (string)reply["data"]);
                 });
-                return w.jsDecryptTbwj();
+                return job(w);
             });
         }
 
@@ -47,11 +35,11 @@ namespace JalvoFen.Tests
             string dir = Bid.Dir("encrypt");
             Ui.Js(w => w.jsOpenTbwjFast(Bid.Make(complete: true)));
             Ui.Js(w => w.jsTbwjPsnrdy("g1", "[{\"id\":\"c1\",\"pagenumber\":\"3\"}]"));
-            Assert.Equal("加密成功", (string)Encrypt(dir)["msg"]);
+            Assert.Equal("加密成功", (string)ThroughPage(w => w.jsEncryptTbwj(), Path.Combine(dir, "bid"), win => win.jsEncryptTbwj(Key))["msg"]);
             string structXml = File.ReadAllText(TbwjUtils.dataStructPath()), encrypted = Path.Combine(dir, "bid" + SysUtils.JmExtension);
 
-            Assert.Equal("与加密证书不一致", (string)Decrypt(encrypted, "another-key")["msg"]);
-            Assert.Equal(1, (int)Decrypt(encrypted, Key)["stat"]);
+            Assert.Equal("与加密证书不一致", (string)ThroughPage(w => w.jsDecryptTbwj(), encrypted, win => win.jsDecryptTbwj("another-key"))["msg"]);
+            Assert.Equal(1, (int)ThroughPage(w => w.jsDecryptTbwj(), encrypted, win => win.jsDecryptTbwj(Key))["stat"]);
             JObject data = null, export = null;
             Ui.Run(w =>
             {
