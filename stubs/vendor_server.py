@@ -1,12 +1,14 @@
 #!/usr/bin/env python3
 """Stand-in for the vendor's servers, on 127.0.0.1. The program keeps its host names: http_proxy
-points Mono at this server, which answers by path whatever the host:
+points Mono at this server, which answers by path whatever the host, and for an https address
+tunnels (CONNECT) into TLS with the certificate VENDOR_CERT (key and certificate, PEM):
   GET  .../version.json               the version data file (default stubs/version.json)
   GET  .../update.zip                 the update package named by dlurl (a zip with the version)
-  POST .../api/secretkey/o_add        stat 1, data.id and data.keystr, kept per bid section (bdid)
+  POST .../api/secretkey/o_add        stat 1, data.id and data.keystr, kept per bid section (bdid);
+                                      over TLS only
   GET  .../api/tools/v_ip?tk=         stat 1, data = the caller's address
 Usage: vendor_server.py PORT [version.json]"""
-import io, json, os, secrets, sys, uuid, zipfile
+import io, json, os, secrets, ssl, sys, uuid, zipfile
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qs, urlsplit
 
@@ -43,10 +45,19 @@ class Handler(BaseHTTPRequestHandler):
         else:
             self.send_error(404)
 
+    def do_CONNECT(self):
+        self.send_response(200)
+        self.end_headers()
+        tls = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+        tls.load_cert_chain(os.environ["VENDOR_CERT"])
+        Handler(tls.wrap_socket(self.connection, server_side=True), self.client_address, self.server)
+        self.close_connection = True
+
     def do_POST(self):
         length = int(self.headers.get("Content-Length") or 0)
         form = {k: v[0] for k, v in parse_qs(self.rfile.read(length).decode("utf-8")).items()}
-        if urlsplit(self.path).path.endswith("/api/secretkey/o_add") and form.get("bdid"):
+        secure = isinstance(self.connection, ssl.SSLSocket)
+        if urlsplit(self.path).path.endswith("/api/secretkey/o_add") and form.get("bdid") and secure:
             key = KEYS.setdefault(form["bdid"], {"id": uuid.uuid4().hex, "keystr": secrets.token_hex(16)})
             self.reply({"stat": 1, "data": key})
         else:

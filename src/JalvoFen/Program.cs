@@ -40,7 +40,14 @@ namespace JalvoFen
                 p.Arguments= String.Join(" ", Array.ConvertAll(args, ToolsUtils.quoteArgument));
                 p.Verb = "runas";
 
-                Process.Start(p);
+                try
+                {
+                    Process.Start(p);
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    // 用户拒绝了提权(UAC): 直接退出
+                }
                 Application.Exit();
             }
             else

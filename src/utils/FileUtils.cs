@@ -268,11 +268,13 @@ namespace JalvoFen.ixrabex.ztb.utils
                 RegistryKey delKey = Registry.ClassesRoot.OpenSubKey(subKeyName);
                 if (delKey != null)
                 {
+                    delKey.Close();
                     Registry.ClassesRoot.DeleteSubKeyTree(subKeyName);
                 }
                 RegistryKey isKey = Registry.ClassesRoot.OpenSubKey(key1);
                 if (isKey != null)
                 {
+                    isKey.Close();
                     Registry.ClassesRoot.DeleteSubKeyTree(key1);
                 }
                 isKey = Registry.ClassesRoot.CreateSubKey(key1);
@@ -284,7 +286,7 @@ namespace JalvoFen.ixrabex.ztb.utils
                 RegistryKey icon = delKey.CreateSubKey("DefaultIcon");
                 string iconPath =Path.Combine(Path.GetDirectoryName(appPathString),"wz.ico");
                 icon.SetValue("", iconPath);
-                RegistryKey exeKey = delKey.CreateSubKey("shell").CreateSubKey("open").CreateSubKey("command");
+                RegistryKey exeKey = delKey.CreateSubKey(@"shell\open\command");
                 exeKey.SetValue("", value);
                 exeKey.Close();
                 icon.Close();
@@ -301,6 +303,7 @@ namespace JalvoFen.ixrabex.ztb.utils
         public static bool checkRelation(string keyName)
         {
             RegistryKey delKey = Registry.ClassesRoot.OpenSubKey(keyName);
+            delKey?.Close();
             return delKey != null;
         }
 

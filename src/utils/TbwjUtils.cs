@@ -41,7 +41,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             try
             {
                 //*******  读取数据  ******************
-                String apiUrl = "http://apps.bid-keys.example/api/secretkey/o_add";
+                String apiUrl = "https://apps.bid-keys.example/api/secretkey/o_add";
                 Dictionary<string, string> storePara = new Dictionary<string, string>();
                 storePara.Add("xmid", SysUtils.zbwjInfo.Xmid);
                 storePara.Add("xmname", SysUtils.zbwjInfo.Xmname);
@@ -649,7 +649,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             FileUtils.createDir(tbworkpath);
             //3.写入需要的文件
             String keyPath = Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\key.txt");
-            FileUtils.write(keyPath, key);
+            FileUtils.write(keyPath, ToolsUtils.getSha256(key));
             //基本信息，即版本号，适合业务等信息
             String keyinfo = Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\keyinfo.txt");
             FileUtils.write(keyinfo, SysUtils.DefTxt);
@@ -661,7 +661,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             String destPath = Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place");
             FileUtils.copyDirectory(srcPath, destPath);
             //压缩
-            String src1Path = Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\tbwj");
+            String src1Path = Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place");
             String dest1Path = Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\tbwj.zip");
             RarUtils.CompressRar(src1Path, dest1Path);
             //5.进行加密
@@ -678,7 +678,7 @@ namespace JalvoFen.ixrabex.ztb.utils
                 return ret;
             }
             FileUtils.deleteFile(src);
-            FileUtils.deleteDir(Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\tbwj"));
+            FileUtils.deleteDir(Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place"));
             //6.再进行压缩加密
             //如果只有一个部分，则，把基本信息加进来
             //否则暂不做改变
@@ -688,7 +688,7 @@ namespace JalvoFen.ixrabex.ztb.utils
                 {
                     ZbwjEncrypt encryptBean = SysUtils.zbwjEncryptList.ElementAt(0);
                     encryptBean.Filepath = dest;
-                    encryptBean.Keystr = key;
+                    encryptBean.Keystr = ToolsUtils.getSha256(key);
                     updateZbwjEncrypt(encryptBean);
                 }
             }

@@ -39,7 +39,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             string[] spCookies = Regex.Split(cookies, ";", RegexOptions.IgnoreCase);
             foreach (string spCookie in spCookies)
             {
-                string[] nameValue = Regex.Split(spCookie, "=", RegexOptions.IgnoreCase);
+                string[] nameValue = spCookie.Split(new char[] { '=' }, 2);
                 if (nameValue.Length == 2 && name.Trim().ToLower() == nameValue[0].Trim().ToLower())
                 {
                     return nameValue[1].Trim();
@@ -382,11 +382,11 @@ namespace JalvoFen.ixrabex.ztb.utils
                         int force = (int)datas["force"];
                         string describe = datas["describe"].ToString();
 
-                        if (datas["tbbjname"] != null)
+                        if (datas.ContainsKey("tbbjname") && datas["tbbjname"] != null)
                         {
                             SysUtils.TbbjName = datas["tbbjname"].ToString();
                         }
-                        if (datas["tbbjregion"] != null)
+                        if (datas.ContainsKey("tbbjregion") && datas["tbbjregion"] != null)
                         {
                             SysUtils.TbbjRegion = datas["tbbjregion"].ToString();
                         }
@@ -448,8 +448,14 @@ namespace JalvoFen.ixrabex.ztb.utils
                         {
                         }
 
-                        long vInt = strToLong(SysUtils.version.Replace(".", ""), 0);
-                        long vInt2 = strToLong(version.Replace(".", ""), 0);
+                        //逐段比较版本号(1.9.9 < 2.0)
+                        long vInt = 0, vInt2 = 0;
+                        string[] parts = SysUtils.version.Split('.'), parts2 = version.Split('.');
+                        for (int i = 0; i < Math.Max(parts.Length, parts2.Length) && vInt == vInt2; i++)
+                        {
+                            vInt = i < parts.Length ? strToLong(parts[i], 0) : 0;
+                            vInt2 = i < parts2.Length ? strToLong(parts2[i], 0) : 0;
+                        }
                         if (vInt < vInt2)
                         {
                             if (force == 1)
@@ -646,6 +652,19 @@ namespace JalvoFen.ixrabex.ztb.utils
             return "-";
         }
 
+        /// <summary>
+        /// sha256摘要(十六进制)
+        /// </summary>
+        /// <param name="str"></param>
+        /// <returns></returns>
+        public static string getSha256(string str)
+        {
+            using (System.Security.Cryptography.SHA256 sha = System.Security.Cryptography.SHA256.Create())
+            {
+                return BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(str))).Replace("-", "").ToLower();
+            }
+        }
+
 
 
         /// <summary>
@@ -750,19 +769,24 @@ namespace JalvoFen.ixrabex.ztb.utils
                               new Rectangle(0, 0, bitmap.Width, bitmap.Height),
                               new Rectangle(0, 0, img.Width, img.Height),
                               GraphicsUnit.Pixel);
+            graphics.Dispose();
+            img.Dispose();
+            memStream.Dispose();
             return bitmap;
         }
 
 
+        //只建一个随机数生成器: 连续新建的生成器以同一时刻为种子, 会给出相同的数
+        private static Random random = new Random();
+
         public static int getRandom(int min, int max)
         {
 
-            Random r = new Random();
             if (max > min)
             {
-                return r.Next(min, max);
+                return random.Next(min, max);
             }
-            return r.Next(max, min);
+            return random.Next(max, min);
         }
 
         /// <summary>
@@ -853,23 +877,23 @@ namespace JalvoFen.ixrabex.ztb.utils
                     form.Left = 20;
                     break;
                 case "r":
-                    form.Left = screenWidth - form.Width + 20;
+                    form.Left = screenWidth - form.Width - 20;
                     break;
                 case "lt":
                     form.Left = 20;
                     form.Top = 20;
                     break;
                 case "rt":
-                    form.Left = screenWidth - form.Width + 20;
+                    form.Left = screenWidth - form.Width - 20;
                     form.Top = 20;
                     break;
                 case "lb":
                     form.Left = 20;
-                    form.Top = screenHeight - form.Height + 20;
+                    form.Top = screenHeight - form.Height - 20;
                     break;
                 case "rb":
-                    form.Left = screenWidth - form.Width + 20;
-                    form.Top = screenHeight - form.Height + 20;
+                    form.Left = screenWidth - form.Width - 20;
+                    form.Top = screenHeight - form.Height - 20;
                     break;
                 case "c":
                     form.Left = (screenWidth - form.Width) / 2;
@@ -933,7 +957,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             browserkeys = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION\" + appName);
             if (browserkeys != null) { browserkeys.Close(); browserkeys.Dispose(); }
             browserkeys = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION", true);
-            if (browserkeys != null) { browserkeys.SetValue(appName, ieVer, RegistryValueKind.DWord); }
+            if (browserkeys != null) { browserkeys.SetValue(appName, ieVer, RegistryValueKind.DWord); browserkeys.Close(); }
         }
 
         public static void Zoom(SHDocVw.IWebBrowser2 axIWebBrowser2, int factor)
@@ -1008,6 +1032,10 @@ namespace JalvoFen.ixrabex.ztb.utils
             {
                 return true;
             }
+            if (str1 == null || str2 == null)
+            {
+                return false;
+            }
             return str1.ToLower().Equals(str2.ToLower());
         }
         /// <summary>
@@ -1022,6 +1050,10 @@ namespace JalvoFen.ixrabex.ztb.utils
             if (str1 == null && str2 == null)
             {
                 return true;
+            }
+            if (str1 == null || str2 == null)
+            {
+                return false;
             }
             return str1.Equals(str2);
         }
@@ -1095,6 +1127,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             if (key != null)
             {
                 flag = true;
+                key.Close();
             }
             int i = 100;
 

@@ -139,7 +139,8 @@ namespace JalvoFen.ixrabex.ztb.window
                     string rarFileFullPath = str5;
                     RarUtils.UnCompressRar(str6, rarFileFullPath);
                     string str7 = FileUtils.read(System.IO.Path.Combine(path, @"tbwj\enc_tbwj\key.txt"));
-                    if (!ToolsUtils.equals(str7, key))
+                    // key.txt holds the key's SHA-256 (older packages: the key itself)
+                    if (!ToolsUtils.equals(str7, ToolsUtils.getSha256(key)) && !ToolsUtils.equals(str7, key))
                     {
                         bean.Msg_ERR("与加密证书不一致");
                         return JsonConvert.SerializeObject(bean);
@@ -223,7 +224,7 @@ namespace JalvoFen.ixrabex.ztb.window
                 path = System.IO.Path.Combine(SysUtils.TempFullPath, "tbwj\\enc_tbwj\\work_place");
                 FileUtils.createDir(path);
                 string str2 = System.IO.Path.Combine(SysUtils.TempFullPath, "tbwj\\enc_tbwj\\key.txt");
-                FileUtils.write(str2, key);
+                FileUtils.write(str2, ToolsUtils.getSha256(key));
                 string destFileName = System.IO.Path.Combine(SysUtils.TempFullPath, "tbwj\\enc_tbwj\\keyinfo.txt");
                 FileUtils.write(destFileName, SysUtils.DefTxt);
                 path = TbwjUtils.dataInfoPath();
@@ -272,7 +273,7 @@ namespace JalvoFen.ixrabex.ztb.window
                     FileUtils.deleteFile(str12);
                     FileUtils.deleteDir(System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place"));
                     encrypt.Filepath = System.IO.Path.GetFileName(destinationPath);
-                    encrypt.Keystr = key;
+                    encrypt.Keystr = ToolsUtils.getSha256(key);
                     TbwjUtils.updateZbwjEncrypt(encryptXmlPath, encrypt);
                 }
                 FileUtils.deleteDir(System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place"));

@@ -295,6 +295,7 @@ namespace JalvoFen.ixrabex.ztb.window
         
         private void webBrowser1_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
+            webBrowser1.Document.Window.Error += new HtmlElementErrorEventHandler(Window_Error);
             if (ToolsUtils.isNotBlank(webBrowser1.Document.Title))
             {
                 this.Text = SysUtils.AppName + "-" + webBrowser1.Document.Title;
@@ -415,6 +416,10 @@ namespace JalvoFen.ixrabex.ztb.window
                 }
             }
             catch (Exception e) {
+                // The half-read file is not left open, so a save cannot write it over another.
+                SysUtils.TbwjTempId = null;
+                SysUtils.TempFullPath = null;
+                SysUtils.TbwjFileSource = null;
                 retMsg.Errcode = "10001";
                 retMsg.Data = e.ToString();
                 retMsg.Msg_ERR("文件已损坏,打开异常");
@@ -452,6 +457,10 @@ namespace JalvoFen.ixrabex.ztb.window
                 SysUtils.OpenTbwjTempList.Add(SysUtils.TempFullPath);
             }
             catch (Exception e) {
+                // The half-read file is not left open, so a save cannot write it over another.
+                SysUtils.TbwjTempId = null;
+                SysUtils.TempFullPath = null;
+                SysUtils.TbwjFileSource = null;
                 retMsg.Errcode = "10001";
                 retMsg.Data = e.ToString();
                 retMsg.Msg_ERR("文件已损坏,打开异常");
@@ -794,23 +803,25 @@ namespace JalvoFen.ixrabex.ztb.window
                                     retMsg.Msg_ERR("文件校验失败。");
                                     return ToolsUtils.toJson(retMsg);
                                 }
-                                CertInfoWindow win = new CertInfoWindow(tbr.Trim());
-                                if (win.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                                using (CertInfoWindow win = new CertInfoWindow(tbr.Trim()))
                                 {
-                                    // The dialog's result replaces retMsg. On success, execution
-                                    // continues with that bean, and Msg_OK further down marks it
-                                    // successful.
-                                    retMsg = win.retBean;
-                                    if (retMsg.Stat != 1)
+                                    if (win.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                                     {
-                                        retMsg.Msg_ERR("文件校验失败");
+                                        // The dialog's result replaces retMsg. On success, execution
+                                        // continues with that bean, and Msg_OK further down marks it
+                                        // successful.
+                                        retMsg = win.retBean;
+                                        if (retMsg.Stat != 1)
+                                        {
+                                            retMsg.Msg_ERR("文件校验失败");
+                                            return ToolsUtils.toJson(retMsg);
+                                        }
+                                    }
+                                    else {
+                                        retMsg.Msg_ERR("用户取消操作");
+                                        retMsg.Errcode = "10000";
                                         return ToolsUtils.toJson(retMsg);
                                     }
-                                }
-                                else {
-                                    retMsg.Msg_ERR("用户取消操作");
-                                    retMsg.Errcode = "10000";
-                                    return ToolsUtils.toJson(retMsg);
                                 }
                             }
                         }
@@ -889,19 +900,21 @@ namespace JalvoFen.ixrabex.ztb.window
                 
                 // HtmlEditWindow is expected to have written Id\tbwj.pdf. If that file is missing,
                 // FileInfo.Length throws and the catch reports an error.
-                HtmlEditWindow win = new HtmlEditWindow();
-                win.init(zbwjStruct);
-                if (win.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                using (HtmlEditWindow win = new HtmlEditWindow())
                 {
-                    String filePath = zbwjStruct.Id + "\\tbwj.pdf";
-                    String local_path = tbwjTempPath(filePath);
+                    win.init(zbwjStruct);
+                    if (win.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    {
+                        String filePath = zbwjStruct.Id + "\\tbwj.pdf";
+                        String local_path = tbwjTempPath(filePath);
 
-                    zbwjStruct.Lasttime = ToolsUtils.getTimeStr();
-                    zbwjStruct.Filepath = filePath;
-                    zbwjStruct.Filename = zbwjStruct.Name;
-                    zbwjStruct.Qztime = "";
-                    zbwjStruct.Filesize = Math.Round(new FileInfo(local_path).Length / 1024.0f / 1024.0f, 2).ToString();
-                    TbwjUtils.updateZbwjStruct(zbwjStruct);
+                        zbwjStruct.Lasttime = ToolsUtils.getTimeStr();
+                        zbwjStruct.Filepath = filePath;
+                        zbwjStruct.Filename = zbwjStruct.Name;
+                        zbwjStruct.Qztime = "";
+                        zbwjStruct.Filesize = Math.Round(new FileInfo(local_path).Length / 1024.0f / 1024.0f, 2).ToString();
+                        TbwjUtils.updateZbwjStruct(zbwjStruct);
+                    }
                 }
                 // Success is returned even when the editor was cancelled. Only an OK result
                 // updates the entry.
@@ -954,23 +967,25 @@ namespace JalvoFen.ixrabex.ztb.window
                     retMsg.Msg_ERR("参数错误");
                     return ToolsUtils.toJson(retMsg);
                 }
-                SignWindow win = new SignWindow();
-                win.init(zbwjStruct);
-                if (win.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                using (SignWindow win = new SignWindow())
                 {
-                    retMsg = win.retBean;
-                    // Signing and modified times are recorded only when the signing window reports
-                    // success.
-                    if (retMsg.Stat == 1)
+                    win.init(zbwjStruct);
+                    if (win.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
-                        zbwjStruct.Qztime = ToolsUtils.getTimeStr();
-                        zbwjStruct.Lasttime = ToolsUtils.getTimeStr();
-                        TbwjUtils.updateZbwjStruct(zbwjStruct);
+                        retMsg = win.retBean;
+                        // Signing and modified times are recorded only when the signing window reports
+                        // success.
+                        if (retMsg.Stat == 1)
+                        {
+                            zbwjStruct.Qztime = ToolsUtils.getTimeStr();
+                            zbwjStruct.Lasttime = ToolsUtils.getTimeStr();
+                            TbwjUtils.updateZbwjStruct(zbwjStruct);
+                        }
                     }
-                }
-                else {
-                    retMsg.Msg_ERR("用户取消操作");
-                    retMsg.Errcode = "10000";
+                    else {
+                        retMsg.Msg_ERR("用户取消操作");
+                        retMsg.Errcode = "10000";
+                    }
                 }
             }
             catch (Exception e)
@@ -1097,14 +1112,16 @@ namespace JalvoFen.ixrabex.ztb.window
                     return ToolsUtils.toJson(retMsg);
                 }
                 //加密界面 1 加密 2解密  
-                EncryptWindow dialog = new EncryptWindow(1);
-                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                using (EncryptWindow dialog = new EncryptWindow(1))
                 {
-                    retMsg = dialog.retBean;
-                }
-                else {
-                    retMsg.Msg_ERR("用户取消操作");
-                    retMsg.Errcode = "10000";
+                    if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    {
+                        retMsg = dialog.retBean;
+                    }
+                    else {
+                        retMsg.Msg_ERR("用户取消操作");
+                        retMsg.Errcode = "10000";
+                    }
                 }
 
             }
@@ -1124,14 +1141,16 @@ namespace JalvoFen.ixrabex.ztb.window
             RetMsgBean retMsg = RetMsgBean.init();
             try {
                 //加密界面 1 加密 2解密  
-                EncryptWindow dialog = new EncryptWindow(2);
-                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                using (EncryptWindow dialog = new EncryptWindow(2))
                 {
-                    retMsg = dialog.retBean;
-                }
-                else {
-                    retMsg.Msg_ERR("用户取消操作");
-                    retMsg.Errcode = "10000";
+                    if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    {
+                        retMsg = dialog.retBean;
+                    }
+                    else {
+                        retMsg.Msg_ERR("用户取消操作");
+                        retMsg.Errcode = "10000";
+                    }
                 }
             }
             catch (Exception e) {

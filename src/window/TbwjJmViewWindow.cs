@@ -137,20 +137,22 @@ namespace JalvoFen.ixrabex.ztb.window
                     return JsonConvert.SerializeObject(retMsgBean);
                 }
                 string path = System.IO.Path.Combine(parentPath, zbwjStruct.Filepath);
-                SaveFileDialog dialog = new SaveFileDialog();
-                dialog.Filter = "所有文件（*.*)|*.*";
-                dialog.FileName = zbwjStruct.Name + System.IO.Path.GetExtension(path);
-                if (dialog.ShowDialog() == DialogResult.OK)
+                using (SaveFileDialog dialog = new SaveFileDialog())
                 {
-                    string toPath = System.IO.Path.Combine(dialog.FileName);
-                    FileUtils.copy(path, toPath);
-                    retMsgBean.Msg_OK();
-                }
-                else
-                {
-                    // 10000 means the user cancelled; 10001 below means the lookup or copy threw.
-                    retMsgBean.Msg_ERR("用户取消操作");
-                    retMsgBean.Errcode = "10000";
+                    dialog.Filter = "所有文件（*.*)|*.*";
+                    dialog.FileName = zbwjStruct.Name + System.IO.Path.GetExtension(path);
+                    if (dialog.ShowDialog() == DialogResult.OK)
+                    {
+                        string toPath = System.IO.Path.Combine(dialog.FileName);
+                        FileUtils.copy(path, toPath);
+                        retMsgBean.Msg_OK();
+                    }
+                    else
+                    {
+                        // 10000 means the user cancelled; 10001 below means the lookup or copy threw.
+                        retMsgBean.Msg_ERR("用户取消操作");
+                        retMsgBean.Errcode = "10000";
+                    }
                 }
 
             }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using JalvoFen.ixrabex.ztb.utils;
 using Newtonsoft.Json.Linq;
@@ -36,6 +37,18 @@ namespace JalvoFen.Tests
             Assert.DoesNotContain(FileUtils.recentlyFiles(), f => f.Path == file);
             string broken = Bid.Write(Bid.Dir("broken"), "broken.tbwj", "not a zip");
             Assert.Equal("10001", (string)Ui.Js(w => w.jsOpenTbwjFast(broken))["errcode"]);
+            // A bid that fails while it is read leaves no file open: saving does not write over the
+            // one opened before it.
+            string good = Bid.Make(), part = Bid.Make(name: "part");
+            using (ZipArchive zip = ZipFile.Open(part, ZipArchiveMode.Update))
+            {
+                zip.GetEntry("data_psgz.xml").Delete();
+            }
+            byte[] before = File.ReadAllBytes(good);
+            Ui.Js(w => w.jsOpenTbwjFast(good));
+            Assert.Equal("10001", (string)Ui.Js(w => w.jsOpenTbwjFast(part))["errcode"]);
+            Assert.Equal(0, (int)Ui.Js(w => w.jsSaveTbwj())["stat"]);
+            Assert.Equal(before, File.ReadAllBytes(good));
             Assert.Equal("参数错误", (string)Ui.Js(w => w.jsDataTbwj("data_other"))["msg"]);
             Assert.Equal("参数错误", (string)Ui.Js(w => w.jsReadData(" "))["msg"]);
         }

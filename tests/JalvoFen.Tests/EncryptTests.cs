@@ -1,10 +1,12 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Windows.Forms;
 using JalvoFen.ixrabex.ztb.utils;
 using JalvoFen.ixrabex.ztb.window;
 using Newtonsoft.Json.Linq;
+using XTXAppCOMLib;
 using Xunit;
 
 namespace JalvoFen.Tests
@@ -37,6 +39,13 @@ namespace JalvoFen.Tests
             Ui.Js(w => w.jsTbwjPsnrdy("g1", "[{\"id\":\"c1\",\"pagenumber\":\"3\"}]"));
             Assert.Equal("加密成功", (string)ThroughPage(w => w.jsEncryptTbwj(), Path.Combine(dir, "bid"), win => win.jsEncryptTbwj(Key))["msg"]);
             string structXml = File.ReadAllText(TbwjUtils.dataStructPath()), encrypted = Path.Combine(dir, "bid" + SysUtils.JmExtension);
+            // The outer layer's key is the program's own: the user's key is not inside.
+            string outer = Path.Combine(dir, "outer.zip");
+            Assert.True(new XTXApp().SOF_SymDecryptFile(SysUtils.Ka, encrypted, outer));
+            using (ZipArchive zip = ZipFile.OpenRead(outer))
+            {
+                Assert.DoesNotContain(zip.Entries, e => new StreamReader(e.Open()).ReadToEnd().Contains(Key));
+            }
 
             Assert.Equal("与加密证书不一致", (string)ThroughPage(w => w.jsDecryptTbwj(), encrypted, win => win.jsDecryptTbwj("another-key"))["msg"]);
             Assert.Equal(1, (int)ThroughPage(w => w.jsDecryptTbwj(), encrypted, win => win.jsDecryptTbwj(Key))["stat"]);

@@ -29,8 +29,9 @@ namespace JalvoFen.Tests
         public void ANewerForcedVersionIsAnnouncedAndFetchedByLiveUpdate()
         {
             string dir = Bid.Dir("update"), package = Path.Combine(SysUtils.appDir, "update.zip");
-            string data = Bid.Write(dir, "version.json", "{\"version\":\"9.9.9\",\"dlurl\":\"http://update.toolvendor.example/tbgj/update.zip\",\"force\":1," +
-                "\"describe\":\"新版本\",\"tbbjname\":\"\",\"tbbjregion\":\"\",\"software\":[],\"platformlist\":[]}");
+            // 1.1 is newer than 1.0.0 part by part; tbbjname and tbbjregion may be left out.
+            string data = Bid.Write(dir, "version.json", "{\"version\":\"1.1\",\"dlurl\":\"http://update.toolvendor.example/tbgj/update.zip\",\"force\":1," +
+                "\"describe\":\"新版本\",\"software\":[],\"platformlist\":[]}");
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
