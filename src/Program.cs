@@ -60,9 +60,7 @@ namespace JalvoFen
                     return;
                 }
 
-                // Version 8 is passed to setIE as "ie8".
-                int i = 8;  //目前唯一正常版本
-                ToolsUtils.setIE("ie" + i);
+                ToolsUtils.setIE("ie8");  //目前唯一正常版本
                 Application.Run(new MainWindow());
             }
         }
