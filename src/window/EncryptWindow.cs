@@ -5,6 +5,7 @@ namespace JalvoFen.ixrabex.ztb.window
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Drawing;
+    using System.Linq;
     using System.Runtime.InteropServices;
     using System.Windows.Forms;
     using JalvoFen.ixrabex.ztb.bean;
@@ -95,9 +96,9 @@ namespace JalvoFen.ixrabex.ztb.window
                     bean.Msg_ERR("参数错误");
                     return ToolsUtils.toJson(bean);
                 }
-                string str2 = FileUtils.read(path);
+                string source = FileUtils.read(path);
                 bean.Msg_OK();
-                bean.Data = str2;
+                bean.Data = source;
             }
             catch (Exception exception)
             {
@@ -123,50 +124,48 @@ namespace JalvoFen.ixrabex.ztb.window
                 {
                     string id = ToolsUtils.getId();
                     string path = System.IO.Path.Combine(SysUtils.TempPath, id);
-                    string str3 = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\work_place");
-                    FileUtils.createDir(str3);
-                    string str4 = System.IO.Path.Combine(path, ToolsUtils.getId() + System.IO.Path.GetExtension(dialog.FileName));
-                    FileUtils.copy(dialog.FileName, str4);
+                    string workPlace = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\work_place");
+                    FileUtils.createDir(workPlace);
+                    string encryptedFile = System.IO.Path.Combine(path, ToolsUtils.getId() + System.IO.Path.GetExtension(dialog.FileName));
+                    FileUtils.copy(dialog.FileName, encryptedFile);
                     XTXApp app = new XTXApp();
                     app.SetUserConfig(8, "off");
-                    string str5 = System.IO.Path.Combine(path, @"tbwj\tbwj_f.zip");
-                    if (!app.SOF_SymDecryptFile(SysUtils.Ka, str4, str5))
+                    string outerZip = System.IO.Path.Combine(path, @"tbwj\tbwj_f.zip");
+                    if (!app.SOF_SymDecryptFile(SysUtils.Ka, encryptedFile, outerZip))
                     {
                         bean.Msg_ERR("对称解密文件失败");
                         return JsonConvert.SerializeObject(bean);
                     }
-                    string str6 = System.IO.Path.Combine(path, "tbwj");
-                    string rarFileFullPath = str5;
-                    RarUtils.UnCompressRar(str6, rarFileFullPath);
-                    string str7 = FileUtils.read(System.IO.Path.Combine(path, @"tbwj\enc_tbwj\key.txt"));
+                    string destDir = System.IO.Path.Combine(path, "tbwj");
+                    RarUtils.UnCompressRar(destDir, outerZip);
+                    string savedKey = FileUtils.read(System.IO.Path.Combine(path, @"tbwj\enc_tbwj\key.txt"));
                     // key.txt holds the key's SHA-256 (older packages: the key itself)
-                    if (!ToolsUtils.equals(str7, ToolsUtils.getSha256(key)) && !ToolsUtils.equals(str7, key))
+                    if (!ToolsUtils.equals(savedKey, ToolsUtils.getSha256(key)) && !ToolsUtils.equals(savedKey, key))
                     {
                         bean.Msg_ERR("与加密证书不一致");
                         return JsonConvert.SerializeObject(bean);
                     }
-                    string str8 = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\data_encrypt.xml");
-                    List<ZbwjEncrypt> list = TbwjUtils.readZbwjEncrypt(str8);
-                    string sSessionKey = app.SOF_Base64Encode(ToolsUtils.getMd5(key).Substring(0, 0x18));
+                    string encryptXmlPath = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\data_encrypt.xml");
+                    List<ZbwjEncrypt> list = TbwjUtils.readZbwjEncrypt(encryptXmlPath);
+                    string sSessionKey = app.SOF_Base64Encode(ToolsUtils.getMd5(key).Substring(0, 24));
                     foreach (ZbwjEncrypt encrypt in list)
                     {
-                        string str9 = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\" + encrypt.Filepath);
-                        string str10 = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\tbwj.zip");
-                        if (!app.SOF_SymDecryptFile(sSessionKey, str9, str10))
+                        string partFile = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\" + encrypt.Filepath);
+                        string partZip = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\tbwj.zip");
+                        if (!app.SOF_SymDecryptFile(sSessionKey, partFile, partZip))
                         {
                             bean.Msg_ERR("文件解密失败");
                             return JsonConvert.SerializeObject(bean);
                         }
-                        str6 = System.IO.Path.Combine(path, @"tbwj\enc_tbwj");
-                        string str12 = str10;
-                        RarUtils.UnCompressRar(str6, str12);
+                        destDir = System.IO.Path.Combine(path, @"tbwj\enc_tbwj");
+                        RarUtils.UnCompressRar(destDir, partZip);
                     }
-                    string str11 = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\work_place\");
+                    string parentPath = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\work_place\");
                     string dataInfoPath = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\work_place\data_info.xml");
                     string dataStructPath = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\work_place\data_struct.xml");
                     string dataPsgzPath = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\work_place\data_psgz.xml");
                     TbwjJmViewWindow window = new TbwjJmViewWindow();
-                    window.init(str11, dataInfoPath, dataStructPath, dataPsgzPath);
+                    window.init(parentPath, dataInfoPath, dataStructPath, dataPsgzPath);
                     window.Show();
                     bean.Msg_OK();
                     bean.Errcode = "";
@@ -223,8 +222,8 @@ namespace JalvoFen.ixrabex.ztb.window
                 }
                 path = System.IO.Path.Combine(SysUtils.TempFullPath, "tbwj\\enc_tbwj\\work_place");
                 FileUtils.createDir(path);
-                string str2 = System.IO.Path.Combine(SysUtils.TempFullPath, "tbwj\\enc_tbwj\\key.txt");
-                FileUtils.write(str2, ToolsUtils.getSha256(key));
+                string keyPath = System.IO.Path.Combine(SysUtils.TempFullPath, "tbwj\\enc_tbwj\\key.txt");
+                FileUtils.write(keyPath, ToolsUtils.getSha256(key));
                 string destFileName = System.IO.Path.Combine(SysUtils.TempFullPath, "tbwj\\enc_tbwj\\keyinfo.txt");
                 FileUtils.write(destFileName, SysUtils.DefTxt);
                 path = TbwjUtils.dataInfoPath();
@@ -236,27 +235,26 @@ namespace JalvoFen.ixrabex.ztb.window
                 List<ZbwjEncrypt> list = TbwjUtils.readZbwjEncrypt(encryptXmlPath);
                 XTXApp app = new XTXApp();
                 app.SetUserConfig(8, "off");
-                string sSessionKey = app.SOF_Base64Encode(ToolsUtils.getMd5(key).Substring(0, 0x18));
+                string sSessionKey = app.SOF_Base64Encode(ToolsUtils.getMd5(key).Substring(0, 24));
                 foreach (ZbwjEncrypt encrypt in list)
                 {
                     path = System.IO.Path.Combine(SysUtils.TempFullPath, "tbwj_temp");
-                    destinationPath = System.IO.Path.Combine(SysUtils.TempFullPath, "tbwj" + @"\enc_tbwj\work_place");
+                    destinationPath = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place");
                     FileUtils.copyDirectory(path, destinationPath);
-                    List<string> collection = new List<string>(encrypt.Structids.Split(new char[] { ',' }));
-                    List<string> second = new List<string>();
-                    foreach (ZbwjStruct struct2 in SysUtils.zbwjStructList)
+                    List<string> structids = new List<string>(encrypt.Structids.Split(new char[] { ',' }));
+                    List<string> allStructids = new List<string>();
+                    foreach (ZbwjStruct zbwjStruct in SysUtils.zbwjStructList)
                     {
-                        second.Add(struct2.Id);
+                        allStructids.Add(zbwjStruct.Id);
                     }
-                    foreach (string str8 in System.Linq.Enumerable.ToList<string>(System.Linq.Enumerable.Except<string>(second, collection)))
+                    foreach (string structid in allStructids.Except(structids).ToList())
                     {
-                        string str9 = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place\" + str8);
-                        FileUtils.deleteDir(str9);
+                        string structDir = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place\" + structid);
+                        FileUtils.deleteDir(structDir);
                     }
-                    string str10 = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place");
-                    string str11 = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\tbwj.zip");
-                    RarUtils.CompressRar(str10, str11);
-                    string str12 = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\tbwj.zip");
+                    string workPlace = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place");
+                    string partZip = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\tbwj.zip");
+                    RarUtils.CompressRar(workPlace, partZip);
                     if (encrypt.Sortnum == 1)
                     {
                         destinationPath = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\tbwj.denc");
@@ -265,12 +263,12 @@ namespace JalvoFen.ixrabex.ztb.window
                     {
                         destinationPath = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\tbwj" + encrypt.Sortnum.ToString() + ".denc");
                     }
-                    if (!app.SOF_SymEncryptFile(sSessionKey, str12, destinationPath))
+                    if (!app.SOF_SymEncryptFile(sSessionKey, partZip, destinationPath))
                     {
                         bean.Msg_ERR("加密失败");
                         return JsonConvert.SerializeObject(bean);
                     }
-                    FileUtils.deleteFile(str12);
+                    FileUtils.deleteFile(partZip);
                     FileUtils.deleteDir(System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place"));
                     encrypt.Filepath = System.IO.Path.GetFileName(destinationPath);
                     encrypt.Keystr = ToolsUtils.getSha256(key);
@@ -280,14 +278,13 @@ namespace JalvoFen.ixrabex.ztb.window
                 path = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj");
                 destinationPath = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\tbwj_f.zip");
                 RarUtils.CompressRar(path, destinationPath);
-                string rarFileFullPath = destinationPath;
-                string str15 = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\tbwj.wenc");
-                if (!app.SOF_SymEncryptFile(SysUtils.Ka, rarFileFullPath, str15))
+                string encryptedFile = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\tbwj.wenc");
+                if (!app.SOF_SymEncryptFile(SysUtils.Ka, destinationPath, encryptedFile))
                 {
                     bean.Msg_ERR("对称加密失败");
                     return JsonConvert.SerializeObject(bean);
                 }
-                FileUtils.deleteFile(rarFileFullPath);
+                FileUtils.deleteFile(destinationPath);
                 SaveFileDialog dialog = new SaveFileDialog
                 {
                     Filter = "所有文件（*.*)|*.*",
@@ -295,7 +292,7 @@ namespace JalvoFen.ixrabex.ztb.window
                 };
                 if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    FileUtils.copy(str15, dialog.FileName + SysUtils.JmExtension);
+                    FileUtils.copy(encryptedFile, dialog.FileName + SysUtils.JmExtension);
                     bean.Msg_OK("加密成功");
                 }
                 else
@@ -366,14 +363,14 @@ namespace JalvoFen.ixrabex.ztb.window
             this.webBrowser1.IsWebBrowserContextMenuEnabled = false;
             this.webBrowser1.Location = new Point(0, 0);
             this.webBrowser1.Margin = new Padding(4, 5, 4, 5);
-            this.webBrowser1.MinimumSize = new Size(30, 0x20);
+            this.webBrowser1.MinimumSize = new Size(30, 32);
             this.webBrowser1.Name = "webBrowser1";
-            this.webBrowser1.Size = new Size(0x468, 0x2b5);
+            this.webBrowser1.Size = new Size(1128, 693);
             this.webBrowser1.TabIndex = 0;
             this.webBrowser1.DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(this.webBrowser1_DocumentCompleted);
             base.AutoScaleDimensions = new SizeF(12f, 24f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(0x468, 0x2b5);
+            base.ClientSize = new Size(1128, 693);
             base.Controls.Add(this.webBrowser1);
             base.Icon = (Icon)resources.GetObject("$this.Icon");
             base.Margin = new Padding(4, 5, 4, 5);
