@@ -524,7 +524,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             //1.直接压缩/打包
             String tempPath =  Path.Combine(SysUtils.TempFullPath, @"tbwj_temp\");
             String tbwjPath = Path.Combine(SysUtils.TempFullPath, "tbwj_temp.zip");
-            RarUtils.CompressRar(tempPath, tbwjPath);
+            ZipUtils.CompressZip(tempPath, tbwjPath);
             //2.更替原来的文件
             FileUtils.copy(tbwjPath, SysUtils.TbwjFileSource);
             ret.Msg_OK("保存成功");
@@ -663,7 +663,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             //压缩
             String src1Path = Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place");
             String dest1Path = Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\tbwj.zip");
-            RarUtils.CompressRar(src1Path, dest1Path);
+            ZipUtils.CompressZip(src1Path, dest1Path);
             //5.进行加密
             XTXApp xtxApp = new XTXApp();
             xtxApp.SetUserConfig(8, "off");
@@ -694,7 +694,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             }
             String src2Path = Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj");
             String dest2Path = Path.Combine(SysUtils.TempFullPath, @"tbwj\tbwj_f.zip");
-            RarUtils.CompressRar(src2Path, dest2Path);
+            ZipUtils.CompressZip(src2Path, dest2Path);
             String src3 = dest2Path;
             String dest3 = Path.Combine(SysUtils.TempFullPath, @"tbwj\tbwj.wenc");
             flag = xtxApp.SOF_SymEncryptFile(SysUtils.Ka, src3, dest3);

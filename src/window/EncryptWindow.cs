@@ -137,7 +137,7 @@ namespace JalvoFen.ixrabex.ztb.window
                         return JsonConvert.SerializeObject(bean);
                     }
                     string destDir = System.IO.Path.Combine(path, "tbwj");
-                    RarUtils.UnCompressRar(destDir, outerZip);
+                    ZipUtils.UnCompressZip(destDir, outerZip);
                     string savedKey = FileUtils.read(System.IO.Path.Combine(path, @"tbwj\enc_tbwj\key.txt"));
                     // key.txt holds the key's SHA-256 (older packages: the key itself)
                     if (!ToolsUtils.equals(savedKey, ToolsUtils.getSha256(key)) && !ToolsUtils.equals(savedKey, key))
@@ -158,7 +158,7 @@ namespace JalvoFen.ixrabex.ztb.window
                             return JsonConvert.SerializeObject(bean);
                         }
                         destDir = System.IO.Path.Combine(path, @"tbwj\enc_tbwj");
-                        RarUtils.UnCompressRar(destDir, partZip);
+                        ZipUtils.UnCompressZip(destDir, partZip);
                     }
                     string parentPath = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\work_place\");
                     string dataInfoPath = System.IO.Path.Combine(path, @"tbwj\enc_tbwj\work_place\data_info.xml");
@@ -254,7 +254,7 @@ namespace JalvoFen.ixrabex.ztb.window
                     }
                     string workPlace = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place");
                     string partZip = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\tbwj.zip");
-                    RarUtils.CompressRar(workPlace, partZip);
+                    ZipUtils.CompressZip(workPlace, partZip);
                     if (encrypt.Sortnum == 1)
                     {
                         destinationPath = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\tbwj.denc");
@@ -277,7 +277,7 @@ namespace JalvoFen.ixrabex.ztb.window
                 FileUtils.deleteDir(System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\work_place"));
                 path = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj");
                 destinationPath = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\tbwj_f.zip");
-                RarUtils.CompressRar(path, destinationPath);
+                ZipUtils.CompressZip(path, destinationPath);
                 string encryptedFile = System.IO.Path.Combine(SysUtils.TempFullPath, @"tbwj\tbwj.wenc");
                 if (!app.SOF_SymEncryptFile(SysUtils.Ka, destinationPath, encryptedFile))
                 {

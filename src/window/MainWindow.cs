@@ -394,7 +394,7 @@ namespace JalvoFen.ixrabex.ztb.window
                     SysUtils.TbwjTempId = ToolsUtils.getId();
                     SysUtils.TempFullPath = Path.Combine(SysUtils.TempPath, SysUtils.TbwjTempId);
                     String riskwarn = Path.Combine(SysUtils.TempFullPath, "tbwj_temp");
-                    RarUtils.UnCompressRar(riskwarn, localFilePath);
+                    ZipUtils.UnCompressZip(riskwarn, localFilePath);
                     retMsg.Msg_OK();
                     retMsg.Errcode = "";
                     //继续读取数据. 
@@ -447,7 +447,7 @@ namespace JalvoFen.ixrabex.ztb.window
                 SysUtils.TbwjTempId = ToolsUtils.getId();
                 SysUtils.TempFullPath = Path.Combine(SysUtils.TempPath, SysUtils.TbwjTempId);
                 String riskwarn = Path.Combine(SysUtils.TempFullPath, "tbwj_temp");
-                RarUtils.UnCompressRar(riskwarn, filePath);
+                ZipUtils.UnCompressZip(riskwarn, filePath);
                 retMsg.Msg_OK();
                 retMsg.Errcode = "";
                 //继续读取数据. 

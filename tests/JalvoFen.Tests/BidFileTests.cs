@@ -69,14 +69,14 @@ namespace JalvoFen.Tests
         [Fact]
         public void ArchivesHoldAFoldersContentsOrTheFolderItselfAndExtractionOverwrites()
         {
-            string dir = Bid.Dir("rar"), src = Path.Combine(dir, "src");
+            string dir = Bid.Dir("zip"), src = Path.Combine(dir, "src");
             Bid.Write(src, "sub/a.txt", "A");
-            RarUtils.CompressRar(src + "\\", Path.Combine(dir, "contents.zip"));
-            RarUtils.CompressRar(src, Path.Combine(dir, "folder.zip"));
+            ZipUtils.CompressZip(src + "\\", Path.Combine(dir, "contents.zip"));
+            ZipUtils.CompressZip(src, Path.Combine(dir, "folder.zip"));
             Bid.Write(dir, "out/sub/a.txt", "old");
-            RarUtils.UnCompressRar(Path.Combine(dir, "out"), Path.Combine(dir, "contents.zip"));
+            ZipUtils.UnCompressZip(Path.Combine(dir, "out"), Path.Combine(dir, "contents.zip"));
             Assert.Equal("A", File.ReadAllText(Path.Combine(dir, "out/sub/a.txt")));
-            RarUtils.UnCompressRar(Path.Combine(dir, "new"), Path.Combine(dir, "folder.zip"));
+            ZipUtils.UnCompressZip(Path.Combine(dir, "new"), Path.Combine(dir, "folder.zip"));
             Assert.Equal("A", File.ReadAllText(Path.Combine(dir, "new/src/sub/a.txt")));
         }
 

@@ -7,13 +7,13 @@ namespace JalvoFen.ixrabex.ztb.utils
     /// <summary>
     /// Bid files and the encryption layers are zip archives.
     /// </summary>
-    class RarUtils
+    class ZipUtils
     {
         /// <summary>
         /// A srcDir ending with a separator ("tbwj_temp\") stores its contents at the archive root;
         /// without one ("tbwj\enc_tbwj") the folder itself is the top entry. destZip is replaced.
         /// </summary>
-        public static void CompressRar(String srcDir, String destZip)
+        public static void CompressZip(String srcDir, String destZip)
         {
             bool contentsOnly = srcDir.EndsWith("\\") || srcDir.EndsWith("/");
             String dir = srcDir.Replace('\\', Path.DirectorySeparatorChar).TrimEnd(Path.DirectorySeparatorChar);
@@ -24,7 +24,7 @@ namespace JalvoFen.ixrabex.ztb.utils
         /// <summary>
         /// Extracts zipFile into destDir, creating it and overwriting files already there.
         /// </summary>
-        public static void UnCompressRar(String destDir, String zipFile)
+        public static void UnCompressZip(String destDir, String zipFile)
         {
             FileUtils.createDir(destDir);
             using (ZipArchive archive = ZipFile.OpenRead(zipFile))
