@@ -31,7 +31,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             return "";
         }
 
-        public static void Writue(String key, String value)
+        public static void Write(String key, String value)
         {
             List<String> list = lines();
             list.RemoveAll(line => line.StartsWith(key + "="));

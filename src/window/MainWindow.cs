@@ -173,7 +173,7 @@ namespace JalvoFen.ixrabex.ztb.window
                 }
                 retMsg.Add("softlist", platformBean.SoftList);
                 if (retMsg.Stat == 1) {
-                    INIUtils.Writue("PlatformCode", SysUtils.PlatformCode);
+                    INIUtils.Write("PlatformCode", SysUtils.PlatformCode);
                 }
             }
             catch (Exception e)
@@ -191,7 +191,7 @@ namespace JalvoFen.ixrabex.ztb.window
             {
                 // An empty code is what jsPlatformRead reports as "no platform selected".
                 SysUtils.PlatformCode = "";
-                INIUtils.Writue("PlatformCode", SysUtils.PlatformCode);
+                INIUtils.Write("PlatformCode", SysUtils.PlatformCode);
             }
             catch (Exception e)
             {
