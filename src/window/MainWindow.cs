@@ -386,15 +386,15 @@ namespace JalvoFen.ixrabex.ztb.window
                 DialogResult dr = dialog.ShowDialog();
                 if (dr == System.Windows.Forms.DialogResult.OK)
                 {
-                    String localFilePath = dialog.FileName.ToString();
+                    String localFilePath = dialog.FileName;
                     // Clears read-only on the chosen file before extraction.
                     File.SetAttributes(localFilePath, FileAttributes.Normal);
                     // Each open gets a fresh id folder under TempPath, so an earlier open's
                     // extraction is never overwritten.
                     SysUtils.TbwjTempId = ToolsUtils.getId();
                     SysUtils.TempFullPath = Path.Combine(SysUtils.TempPath, SysUtils.TbwjTempId);
-                    String riskwarn = Path.Combine(SysUtils.TempFullPath, "tbwj_temp");
-                    ZipUtils.UnCompressZip(riskwarn, localFilePath);
+                    String tbwjTempDir = Path.Combine(SysUtils.TempFullPath, "tbwj_temp");
+                    ZipUtils.UnCompressZip(tbwjTempDir, localFilePath);
                     retMsg.Msg_OK();
                     retMsg.Errcode = "";
                     //继续读取数据. 
@@ -446,8 +446,8 @@ namespace JalvoFen.ixrabex.ztb.window
                 File.SetAttributes(filePath, FileAttributes.Normal);
                 SysUtils.TbwjTempId = ToolsUtils.getId();
                 SysUtils.TempFullPath = Path.Combine(SysUtils.TempPath, SysUtils.TbwjTempId);
-                String riskwarn = Path.Combine(SysUtils.TempFullPath, "tbwj_temp");
-                ZipUtils.UnCompressZip(riskwarn, filePath);
+                String tbwjTempDir = Path.Combine(SysUtils.TempFullPath, "tbwj_temp");
+                ZipUtils.UnCompressZip(tbwjTempDir, filePath);
                 retMsg.Msg_OK();
                 retMsg.Errcode = "";
                 //继续读取数据. 
@@ -557,9 +557,7 @@ namespace JalvoFen.ixrabex.ztb.window
                 DialogResult dr = dialog.ShowDialog();
                 if (dr == System.Windows.Forms.DialogResult.OK)
                 {
-                    // Path.Combine with a single element returns it unchanged.
-                    String destFilepath = Path.Combine(new string[] { dialog.FileName });
-                    FileUtils.copy(sourceFilePath, destFilepath);
+                    FileUtils.copy(sourceFilePath, dialog.FileName);
                     retMsg.Msg_OK();
                 }
                 else
@@ -644,7 +642,7 @@ namespace JalvoFen.ixrabex.ztb.window
                         // The PDF and DOC copies share one base name and differ only by the
                         // extension taken from each source.
                         fileBean.Name = "招标文件";
-                        fileBean.Path = SysUtils.zbwjInfo.Zbwjpdf; ;
+                        fileBean.Path = SysUtils.zbwjInfo.Zbwjpdf;
                         fileList.Add(fileBean);
                     }
                     if (ToolsUtils.isNotBlank(SysUtils.zbwjInfo.Zbwjdoc))
@@ -694,7 +692,7 @@ namespace JalvoFen.ixrabex.ztb.window
                 DialogResult dr = dialog.ShowDialog();
                 if (dr == System.Windows.Forms.DialogResult.OK)
                 {
-                    String saveDirPath = Path.Combine(new string[] { dialog.FileName });
+                    String saveDirPath = dialog.FileName;
                     FileUtils.createDir(saveDirPath);
                     foreach (FileBean fileBean in fileList)
                     {
@@ -834,10 +832,10 @@ namespace JalvoFen.ixrabex.ztb.window
                     // Maxsize must parse as a number, or the import fails in the catch. For
                     // example, with Maxsize 50, 48.2 MB already stored and a 2.5 MB file, 50 <
                     // 50.7, so the file is rejected and about 1.8 MB is reported as remaining.
-                    double fileConfirm = Double.Parse(SysUtils.zbwjInfo.Maxsize);
-                    if (fileConfirm < fileSizeOut + fileSizeTotal)
+                    double maxSize = Double.Parse(SysUtils.zbwjInfo.Maxsize);
+                    if (maxSize < fileSizeOut + fileSizeTotal)
                     {
-                        retMsg.Msg_ERR("超出总大小限制,剩余空间" + (fileConfirm - fileSizeTotal).ToString() + "MB,本文件" + fileSizeOut.ToString() + "MB");
+                        retMsg.Msg_ERR("超出总大小限制,剩余空间" + (maxSize - fileSizeTotal).ToString() + "MB,本文件" + fileSizeOut.ToString() + "MB");
                         return  JsonConvert.SerializeObject(retMsg);
                     }
 
@@ -1085,7 +1083,7 @@ namespace JalvoFen.ixrabex.ztb.window
             HtmlElement element = webBrowser1.Document.CreateElement("script");
             element.SetAttribute("type", "text/javascript");
             element.SetAttribute("text", script);
-            HtmlElement scriptAdd = webBrowser1.Document.Body.AppendChild(element);
+            webBrowser1.Document.Body.AppendChild(element);
             webBrowser1.Document.InvokeScript(script);
             RetMsgBean retMsg = RetMsgBean.init();
             retMsg.Msg_OK();

@@ -143,8 +143,7 @@ namespace JalvoFen.ixrabex.ztb.window
                     dialog.FileName = zbwjStruct.Name + System.IO.Path.GetExtension(path);
                     if (dialog.ShowDialog() == DialogResult.OK)
                     {
-                        string toPath = System.IO.Path.Combine(dialog.FileName);
-                        FileUtils.copy(path, toPath);
+                        FileUtils.copy(path, dialog.FileName);
                         retMsgBean.Msg_OK();
                     }
                     else
