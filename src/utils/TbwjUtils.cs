@@ -19,17 +19,13 @@ namespace JalvoFen.ixrabex.ztb.utils
         {
             //tbwj_temp
             //data_info.xml
-            String xmlPath = dataInfoPath();
-            SysUtils.zbwjInfo = readZbwjInfo(xmlPath);
+            SysUtils.zbwjInfo = readZbwjInfo(dataInfoPath());
             //data_struct.xml
-            String xmlPath1 = dataStructPath();
-            SysUtils.zbwjStructList = readZbwjStruct(xmlPath1);
+            SysUtils.zbwjStructList = readZbwjStruct(dataStructPath());
             //data_psgz.xml
-            String xmlPath2 = dataPsgzPath();
-            SysUtils.zbwjPsgzList = readZbwjPsgz(xmlPath2);
+            SysUtils.zbwjPsgzList = readZbwjPsgz(dataPsgzPath());
             //data_encrypt.xml
-            String xmlPath3 = dataEncryptPath();
-            SysUtils.zbwjEncryptList = readZbwjEncrypt(xmlPath3);
+            SysUtils.zbwjEncryptList = readZbwjEncrypt(dataEncryptPath());
             //读取Tbid，Tbks
             getSecretkey();
         }
@@ -312,8 +308,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             }
             doc.Save(xmlPath);
             //重新读取，读取评审附件设置相关内容
-            String xmlPath2 = dataPsgzPath();
-            SysUtils.zbwjPsgzList = readZbwjPsgz(xmlPath2);
+            SysUtils.zbwjPsgzList = readZbwjPsgz(xmlPath);
         }
 
         private static String readElement(XElement data,String name)
@@ -667,11 +662,11 @@ namespace JalvoFen.ixrabex.ztb.utils
             //5.进行加密
             XTXApp xtxApp = new XTXApp();
             xtxApp.SetUserConfig(8, "off");
-            String kaZipFileName = xtxApp.SOF_Base64Encode(ToolsUtils.getMd5(key).Substring(0,24));
+            String sessionKey = xtxApp.SOF_Base64Encode(ToolsUtils.getMd5(key).Substring(0,24));
 
             String src = Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\tbwj.zip");
             String dest = Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj\tbwj.denc");
-            bool flag = xtxApp.SOF_SymEncryptFile(kaZipFileName, src, dest);
+            bool flag = xtxApp.SOF_SymEncryptFile(sessionKey, src, dest);
             
             if (!flag){
                 ret.Msg_ERR("一次加密失败");
@@ -695,15 +690,14 @@ namespace JalvoFen.ixrabex.ztb.utils
             String src2Path = Path.Combine(SysUtils.TempFullPath, @"tbwj\enc_tbwj");
             String dest2Path = Path.Combine(SysUtils.TempFullPath, @"tbwj\tbwj_f.zip");
             ZipUtils.CompressZip(src2Path, dest2Path);
-            String src3 = dest2Path;
             String dest3 = Path.Combine(SysUtils.TempFullPath, @"tbwj\tbwj.wenc");
-            flag = xtxApp.SOF_SymEncryptFile(SysUtils.Ka, src3, dest3);
+            flag = xtxApp.SOF_SymEncryptFile(SysUtils.Ka, dest2Path, dest3);
             if (!flag){
                 ret.Msg_ERR("二次加密失败");
                 return ret;
             }
             //删除二次加密压缩
-            FileUtils.deleteFile(src3);
+            FileUtils.deleteFile(dest2Path);
             //7.删除加密工区
             tbworkpath = Path.Combine(SysUtils.TempFullPath, "tbwj");
             FileUtils.deleteDir(tbworkpath);
