@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using JalvoFen.ixrabex.ztb.bean;
@@ -154,7 +153,7 @@ namespace JalvoFen.ixrabex.ztb.utils
                 string path = Path.Combine(SysUtils.TempPath, "recently.json");
                 string json = read(path);
                 LitJson.JsonData ja = LitJson.JsonMapper.ToObject(json);
-                foreach (LitJson.JsonData jo in (IEnumerable)ja)
+                foreach (LitJson.JsonData jo in ja)
                 {
                     FileBean fileBean = new FileBean();
                     fileBean.Name = jo["name"].ToString();
@@ -260,38 +259,37 @@ namespace JalvoFen.ixrabex.ztb.utils
         {
             if (File.Exists(appPathString))
             {
-                string key1 = fileTypeName;
-                var key2 = key1.Replace(".", "");
-                var subKeyName = key2 + "_auto_file";   //与.XXX对应的键名
-                var contentType = "application/" + key2; //MIME定义，经验
+                var typeName = fileTypeName.Replace(".", "");
+                var subKeyName = typeName + "_auto_file";   //与.XXX对应的键名
+                var contentType = "application/" + typeName; //MIME定义，经验
                 string value = "\"" + appPathString + "\" \"%1\"";  //右键菜单操作命令,最后为你启动器命令
-                RegistryKey delKey = Registry.ClassesRoot.OpenSubKey(subKeyName);
-                if (delKey != null)
+                RegistryKey handlerKey = Registry.ClassesRoot.OpenSubKey(subKeyName);
+                if (handlerKey != null)
                 {
-                    delKey.Close();
+                    handlerKey.Close();
                     Registry.ClassesRoot.DeleteSubKeyTree(subKeyName);
                 }
-                RegistryKey isKey = Registry.ClassesRoot.OpenSubKey(key1);
-                if (isKey != null)
+                RegistryKey extKey = Registry.ClassesRoot.OpenSubKey(fileTypeName);
+                if (extKey != null)
                 {
-                    isKey.Close();
-                    Registry.ClassesRoot.DeleteSubKeyTree(key1);
+                    extKey.Close();
+                    Registry.ClassesRoot.DeleteSubKeyTree(fileTypeName);
                 }
-                isKey = Registry.ClassesRoot.CreateSubKey(key1);
-                isKey.SetValue("", subKeyName);
-                isKey.SetValue("Content Type", contentType);
+                extKey = Registry.ClassesRoot.CreateSubKey(fileTypeName);
+                extKey.SetValue("", subKeyName);
+                extKey.SetValue("Content Type", contentType);
 
-                delKey= Registry.ClassesRoot.CreateSubKey(subKeyName);
-                delKey.SetValue("", subKeyName);
-                RegistryKey icon = delKey.CreateSubKey("DefaultIcon");
+                handlerKey = Registry.ClassesRoot.CreateSubKey(subKeyName);
+                handlerKey.SetValue("", subKeyName);
+                RegistryKey icon = handlerKey.CreateSubKey("DefaultIcon");
                 string iconPath =Path.Combine(Path.GetDirectoryName(appPathString),"wz.ico");
                 icon.SetValue("", iconPath);
-                RegistryKey exeKey = delKey.CreateSubKey(@"shell\open\command");
+                RegistryKey exeKey = handlerKey.CreateSubKey(@"shell\open\command");
                 exeKey.SetValue("", value);
                 exeKey.Close();
                 icon.Close();
-                isKey.Close();
-                delKey.Close();
+                extKey.Close();
+                handlerKey.Close();
                 // 0x8000000 is the shell's association-changed event; it makes Explorer reload
                 // icons and handlers without a restart.
                 SHChangeNotify(0x8000000, 0, IntPtr.Zero, IntPtr.Zero);
@@ -302,9 +300,9 @@ namespace JalvoFen.ixrabex.ztb.utils
         /// </summary>
         public static bool checkRelation(string keyName)
         {
-            RegistryKey delKey = Registry.ClassesRoot.OpenSubKey(keyName);
-            delKey?.Close();
-            return delKey != null;
+            RegistryKey key = Registry.ClassesRoot.OpenSubKey(keyName);
+            key?.Close();
+            return key != null;
         }
 
         /// <summary>
@@ -345,10 +343,10 @@ namespace JalvoFen.ixrabex.ztb.utils
             List<MachineBean> list=new List<MachineBean>();
             try
             {
-                string eidtsaveRecently = System.IO.Path.Combine(new string[] { SysUtils.TempFullPath + "\\tbwj_temp\\save_list.json" });
-                string json = read(eidtsaveRecently);
+                string saveListPath = System.IO.Path.Combine(new string[] { SysUtils.TempFullPath + "\\tbwj_temp\\save_list.json" });
+                string json = read(saveListPath);
                 LitJson.JsonData ja = LitJson.JsonMapper.ToObject(json);
-                foreach (LitJson.JsonData jo in (IEnumerable)ja)
+                foreach (LitJson.JsonData jo in ja)
                 {
                     MachineBean machineBean=new MachineBean();
                     machineBean.Xmid = jo["xmid"].ToString();
@@ -397,10 +395,10 @@ namespace JalvoFen.ixrabex.ztb.utils
                 machineBean.Mainboard = MachineUtils.getMainBoard(false);
                 machineBean.Lasttime = ToolsUtils.getTimeStr();
                 machineBean.Networkip = getNetworkIP();
-                string eidtsaveRecently = System.IO.Path.Combine(new string[] { SysUtils.TempFullPath + "\\tbwj_temp\\save_list.json" });
+                string saveListPath = System.IO.Path.Combine(new string[] { SysUtils.TempFullPath + "\\tbwj_temp\\save_list.json" });
                 list.Add(machineBean);
                 string json = ToolsUtils.toJson(list);
-                write(eidtsaveRecently, json);
+                write(saveListPath, json);
             }
             catch (Exception)
             {
