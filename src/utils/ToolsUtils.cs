@@ -60,7 +60,6 @@ namespace JalvoFen.ixrabex.ztb.utils
         {
             string format = "ddd MMM d HH:mm:ss 'UTC'zz'00' yyyy";
             CultureInfo culture = CultureInfo.CreateSpecificCulture("en-US");
-            string dateString = DateTime.Now.ToString(format,culture);
 
             return DateTime.ParseExact(ToolsUtils.formatWbDateStr(dateStr), format, culture);
         }
@@ -199,11 +198,12 @@ namespace JalvoFen.ixrabex.ztb.utils
         /// <summary>
         /// 显示调试信息
         /// </summary>
-        /// <param name="debug"></param>
-        public static void showDebugWindow(string debug, string debug2)
+        /// <param name="title"></param>
+        /// <param name="content"></param>
+        public static void showDebugWindow(string title, string content)
         {
 
-            DebugWindow debugWindow = new DebugWindow(debug2, debug);
+            DebugWindow debugWindow = new DebugWindow(content, title);
             debugWindow.ShowDialog();
 
         }
@@ -211,7 +211,7 @@ namespace JalvoFen.ixrabex.ztb.utils
         public static string DateString()
         {
             DateTime dt = DateTime.Now;
-            string strDate = (dt.Year.ToString() ?? "");
+            string strDate = dt.Year.ToString();
             strDate += (dt.Month < 10 ? "0" : "") + dt.Month.ToString();
             strDate += (dt.Day < 10 ? "0" : "") + dt.Day.ToString();
             return strDate;
@@ -224,9 +224,7 @@ namespace JalvoFen.ixrabex.ztb.utils
         /// <returns></returns>
         public static DateTime parseDate(string date)
         {
-
-            DateTime extime = (System.Convert.ToDateTime(date));
-            return extime;
+            return Convert.ToDateTime(date);
         }
 
         /// <summary>
@@ -342,7 +340,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             {
                 DataGridViewCheckBoxCell cell = (DataGridViewCheckBoxCell)dataGridView.Rows[i].Cells[0];
                 string appName = dataGridView.Rows[i].Cells[1].Value.ToString();
-                if (dataGridView.Rows[i].Visible && !dataGridView.Rows[i].Cells[1].Value.ToString().Contains("只读"))
+                if (dataGridView.Rows[i].Visible && !appName.Contains("只读"))
                 {
                     cell.Value = checkBox.Checked;
                 }
@@ -395,13 +393,13 @@ namespace JalvoFen.ixrabex.ztb.utils
 
                         SysUtils.SoftWareList.Clear();
                         var softList = datas["software"];
-                        foreach (JsonData msg2 in softList)
+                        foreach (JsonData soft in softList)
                         {
-                            string name = msg2["name"].ToString();
-                            string program = msg2["program"].ToString();
-                            string apath = msg2["path"].ToString();
-                            string adescribe = msg2["describe"].ToString();
-                            int required =int.Parse( msg2["required"].ToString());
+                            string name = soft["name"].ToString();
+                            string program = soft["program"].ToString();
+                            string apath = soft["path"].ToString();
+                            string adescribe = soft["describe"].ToString();
+                            int required =int.Parse( soft["required"].ToString());
 
                             FileBean fileBean = new FileBean();
                             fileBean.Name = name;
@@ -417,21 +415,21 @@ namespace JalvoFen.ixrabex.ztb.utils
                         {
                             SysUtils.PlatformList.Clear();
                             var platformlist = datas["platformlist"];
-                            foreach (JsonData msg2 in platformlist)
+                            foreach (JsonData platform in platformlist)
                             {
                                 PlatformBean platformBean = new PlatformBean();
-                                platformBean.Name = msg2["name"].ToString();
-                                platformBean.Code = msg2["code"].ToString();
-                                platformBean.SignType = msg2["signType"].ToString();
-                                platformBean.BjcaAppId = msg2["bjcaAppId"].ToString();
-                                var softlist = msg2["softlist"];
-                                foreach (JsonData msg3 in softlist)
+                                platformBean.Name = platform["name"].ToString();
+                                platformBean.Code = platform["code"].ToString();
+                                platformBean.SignType = platform["signType"].ToString();
+                                platformBean.BjcaAppId = platform["bjcaAppId"].ToString();
+                                var softlist = platform["softlist"];
+                                foreach (JsonData soft in softlist)
                                 {
-                                    string name = msg3["name"].ToString();
-                                    string program = msg3["program"].ToString();
-                                    string apath = msg3["path"].ToString();
-                                    string adescribe = msg3["describe"].ToString();
-                                    int required = int.Parse(msg3["required"].ToString());
+                                    string name = soft["name"].ToString();
+                                    string program = soft["program"].ToString();
+                                    string apath = soft["path"].ToString();
+                                    string adescribe = soft["describe"].ToString();
+                                    int required = int.Parse(soft["required"].ToString());
 
                                     FileBean fileBean = new FileBean();
                                     fileBean.Name = name;
@@ -612,7 +610,7 @@ namespace JalvoFen.ixrabex.ztb.utils
             {
                 DataGridViewCheckBoxCell cell = (DataGridViewCheckBoxCell)dataGridView.Rows[i].Cells[0];
                 string appName = dataGridView.Rows[i].Cells[2].Value.ToString();
-                if (dataGridView.Rows[i].Visible && !dataGridView.Rows[i].Cells[2].Value.ToString().Contains("只读"))
+                if (dataGridView.Rows[i].Visible && !appName.Contains("只读"))
                 {
                     cell.Value = checkState;
                 }
@@ -796,15 +794,13 @@ namespace JalvoFen.ixrabex.ztb.utils
         {
             try
             {
-                Process proc2 = null;
-                
-                proc2 = new Process();
+                Process process = new Process();
                 string targetDir = string.Format(SysUtils.appDir);
 
-                proc2.StartInfo.WorkingDirectory = targetDir;
-                proc2.StartInfo.FileName = "_Install.bat";
-                proc2.Start();
-                proc2.WaitForExit();
+                process.StartInfo.WorkingDirectory = targetDir;
+                process.StartInfo.FileName = "_Install.bat";
+                process.Start();
+                process.WaitForExit();
             }
             catch (Exception ex)
             {
@@ -1009,9 +1005,8 @@ namespace JalvoFen.ixrabex.ztb.utils
         /// <returns></returns>
         public static string excludeFileName(string fileName)
         {
-            string invalidCharsStr = new string(Path.GetInvalidFileNameChars())
+            string invalidChars = new string(Path.GetInvalidFileNameChars())
                 + new String(Path.GetInvalidPathChars());
-            string invalidChars = invalidCharsStr;
             foreach (char invalidChar in invalidChars)
             {
                 fileName = fileName.Replace(invalidChar.ToString(), "");
